@@ -212,6 +212,20 @@ namespace NorreLix.NET
     }
 
     /// <summary>
+    /// Disables the form while the drive reads the disc; m_drive_OnDoneCDInfo undoes it when the
+    /// answer comes.
+    /// </summary>
+    private void RefreshTracks()
+    {
+      m_controlEnabler.EnableAllControls(false);
+      this.Cursor = Cursors.WaitCursor;
+
+      m_evOnDoneCDInfo = new _INeroDriveEvents_OnDoneCDInfoEventHandler(m_drive_OnDoneCDInfo);
+      m_drive.OnDoneCDInfo += m_evOnDoneCDInfo;
+      m_drive.CDInfo();
+    }
+
+    /// <summary>
     /// Handles one disc-info request; it removes itself first so a later Refresh, which adds the
     /// handler again, does not end up with two subscriptions.
     /// </summary>

@@ -109,6 +109,25 @@ namespace NorreLix.NET
     }
 
     /// <summary>
+    /// Opens the target file, subscribes the three handlers and starts the extraction.
+    /// </summary>
+    protected override void OnLoad(System.EventArgs e)
+    {
+      base.OnLoad(e);
+
+      m_fs = new System.IO.FileStream(m_sFilename, System.IO.FileMode.Create);
+
+      m_evOnProgress = new _INeroDriveEvents_OnProgressEventHandler(m_drive_OnProgress);
+      m_evOnDoneDAE = new _INeroDriveEvents_OnDoneDAEEventHandler(m_drive_OnDoneDAE);
+      m_evOnWriteDAE = new _INeroDriveEvents_OnWriteDAEEventHandler(m_drive_OnWriteDAE);
+      m_drive.OnProgress += m_evOnProgress;
+      m_drive.OnDoneDAE += m_evOnDoneDAE;
+      m_drive.OnWriteDAE += m_evOnWriteDAE;
+
+      m_drive.DAE(m_iStartBlock, m_iLengthInBlocks, m_iSpeed);
+    }
+
+    /// <summary>
     /// Fires once when extraction ends; all three handlers are removed first so no more data or
     /// progress calls reach a closing form.
     /// </summary>
