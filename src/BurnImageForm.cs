@@ -48,6 +48,9 @@ namespace NorreLix.NET
 			{
 				if ( components != null )
 					components.Dispose();
+				m_frmChooseBurnFlags.Dispose();
+				m_frmChooseMedia.Dispose();
+				m_frmChooseWriteSpeed.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -231,6 +234,7 @@ namespace NorreLix.NET
 				c_ImageFilename.Text = fd.FileName;
 				UpdateBurnButton();
 			}
+			fd.Dispose();
 		}
 
 		/// <summary>
@@ -256,6 +260,7 @@ namespace NorreLix.NET
 			// options are read from the three chooser forms at this moment, and this form is
 			// passed as the owner of the progress window.
 			frm.BurnImage(c_ImageFilename.Text, m_frmChooseBurnFlags.GetBurnFlags(), m_frmChooseWriteSpeed.GetSpeed(), m_frmChooseMedia.GetMediaType(), this );
+			frm.Dispose();
 		}
 
 		/// <summary>

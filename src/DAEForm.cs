@@ -291,6 +291,7 @@ namespace NorreLix.NET
         c_Filename.Text = dlg.FileName;
         UpdateDAEButton();
       }
+      dlg.Dispose();
     }
 
     private void c_DAE_Click(object sender, System.EventArgs e)
@@ -309,6 +310,7 @@ namespace NorreLix.NET
         // The last argument is the speed passed to the progress dialog.
         DAEProgressForm dlgDAE = new DAEProgressForm(m_drive, iStartBlock, iLengthInBlks, c_Filename.Text, 0);
         dlgDAE.ShowDialog();
+        dlgDAE.Dispose();
       }
     }
 

@@ -150,17 +150,26 @@ namespace NorreLix.NET
 
 		private void c_BurnImage_Click(object sender, System.EventArgs e)
 		{
-			new BurnImageForm(m_drives[c_Drives.SelectedIndex], m_nero).ShowDialog(this);
+			using (BurnImageForm frm = new BurnImageForm(m_drives[c_Drives.SelectedIndex], m_nero))
+			{
+				frm.ShowDialog(this);
+			}
 		}
 
 		private void c_DAE_Click(object sender, System.EventArgs e)
 		{
-			new DAEForm(m_drives[c_Drives.SelectedIndex]).ShowDialog(this);
+			using (DAEForm frm = new DAEForm(m_drives[c_Drives.SelectedIndex]))
+			{
+				frm.ShowDialog(this);
+			}
 		}
 
 		private void c_NVAPI_Click(object sender, System.EventArgs e)
 		{
-			new NVAPIForm(m_drives[c_Drives.SelectedIndex], m_nero).ShowDialog(this);
+			using (NVAPIForm frm = new NVAPIForm(m_drives[c_Drives.SelectedIndex], m_nero))
+			{
+				frm.ShowDialog(this);
+			}
 		}
 	}
 }

@@ -68,6 +68,9 @@ namespace NorreLix.NET
 				{
 					components.Dispose();
 				}
+				m_frmChooseBurnFlags.Dispose();
+				m_frmChooseWriteSpeed.Dispose();
+				m_frmEstimateProgress.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -294,14 +297,16 @@ namespace NorreLix.NET
 				c_Filename.Text	= ofd.FileName;
 				UpdateEstimateControls();
 			}
+			ofd.Dispose();
 		}
 
 		private void UpdateEstimateControls()
 		{
 			// An empty filename disables Estimate and resets both result boxes; a filename that is
-			// set leaves any earlier results in place.
+			// set leaves any earlier results in place. Burn waits for an estimate of the file shown.
 			bool bHaveFileName		= (c_Filename.Text != "");
 			c_Estimate.Enabled		= bHaveFileName;
+			c_Burn.Enabled			= false;
 			if (!bHaveFileName)
 			{
 				c_EstimatedTime.Text	= "--- nothing yet ---";
@@ -347,7 +352,8 @@ namespace NorreLix.NET
 				NVAPIEstimateForm frmEstimate	= new NVAPIEstimateForm();
 				if (frmEstimate.Estimate(this, m_project, out seconds))
 				{
-					// show estimated time
+					// show estimated time, rounded to whole seconds first so 59.5 s and up carry into the minutes
+					seconds					= Math.Round(seconds, MidpointRounding.AwayFromZero);
 					c_EstimatedTime.Text	= Math.Floor(seconds / 60).ToString("0") + " minutes and " + (seconds % 60).ToString("0") + " seconds";
 
 					// get the estimated size
@@ -361,6 +367,7 @@ namespace NorreLix.NET
 						bOK					= true;
 					}
 				}
+				frmEstimate.Dispose();
 			}
 
 			// Burn is enabled only when the time estimate and the size estimate both succeed.
@@ -394,11 +401,13 @@ namespace NorreLix.NET
 				// burn it
 				BurnProgressForm frmBurn	= new BurnProgressForm(m_drive, m_nero);
 				frmBurn.BurnNeroBurnContext(pNeroBurnContext, m_frmChooseBurnFlags.GetBurnFlags(), m_frmChooseWriteSpeed.GetSpeed(), this);
+				frmBurn.Dispose();
 			}
 			else
 			{
 				ShowNVAPIError();
 			}
+			frmCreate.Dispose();
 			// Burn is disabled whether or not the burn worked, so the user has to estimate again
 			// before the next burn.
 			c_Burn.Enabled	= false;

@@ -25,6 +25,9 @@ namespace NorreLix.NET.Tests
 			m_sAlpha	= Directory.CreateDirectory(Path.Combine(m_sDir, "alpha")).FullName;
 			m_sBeta		= Directory.CreateDirectory(Path.Combine(m_sDir, "beta")).FullName;
 			Environment.SetEnvironmentVariable("NEROLIB_DRIVES", m_sAlpha + Path.PathSeparator + m_sBeta);
+			// Mono's file dialog opens in its last folder, or else on the desktop, and refuses to open
+			// anything while that folder is gone: the desktop is made this test's folder.
+			Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", m_sDir);
 		}
 
 		public void Dispose()
@@ -267,6 +270,8 @@ namespace NorreLix.NET.Tests
 					fs.SetLength((sName == "one.mpg" ? 40 : 25) * 1024 * 1024);
 				}
 			}
+			string sOther = Path.Combine(m_sDir, "other.xml");
+			File.WriteAllText(sOther, "<project/>");
 			File.WriteAllText(Path.Combine(m_sDir, "project.xml"), "<project><video file=\"one.mpg\"/><menu><video file=\"" + Path.Combine(m_sDir, "two.mpg") + "\"/></menu></project>");
 
 			m_gui.Run(() => new NVAPIForm(Alpha, m_nero).ShowDialog(), Estimate(Path.Combine(m_sDir, "project.xml")).Concat(new[]
@@ -276,6 +281,10 @@ namespace NorreLix.NET.Tests
 					Assert.Equal("1 minutes and 5 seconds", Get<TextBox>(f, "c_EstimatedTime").Text);
 					Assert.Equal("65 MB", Get<TextBox>(f, "c_EstimatedSize").Text);
 				}, f => Get<Button>(f, "c_Burn").Enabled)
+			}).Concat(Estimate(sOther).Take(2)).Concat(new[]
+			{
+				// a project browsed to after the estimate must be estimated before it can be burned
+				When<NVAPIForm>(f => Assert.False(Get<Button>(f, "c_Burn").Enabled), f => Get<TextBox>(f, "c_Filename").Text == sOther)
 			}).ToArray());
 		}
 
