@@ -66,11 +66,11 @@ namespace NorreLix.NET
 			}
 
 			// array
-			foreach (int textspeed in speeds)
+			foreach (int speed in speeds)
 			{
 				// item
-				float		factor		= (float)textspeed / (float)speeds.BaseSpeedKBs;
-				this.Items.Add			(new CBItem(factor.ToString() + "x (" + textspeed.ToString() + " kb/s)", textspeed));
+				float		factor		= (float)speed / speeds.BaseSpeedKBs;
+				this.Items.Add			(new CBItem(factor.ToString() + "x (" + speed.ToString() + " kb/s)", speed));
 			}
 
 			// select the first-most item
